@@ -181,6 +181,8 @@ public class CanvasGameOver : MonoBehaviour {
 
     private static Action<bool,string > ai;
     private void ShowEvalute() {
-		
+        if (GlobleData.Instance().IsShowEvalute()) {
+            UnityEngine.iOS.Device.RequestStoreReview();
+        }
     }
 }

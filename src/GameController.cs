@@ -351,6 +351,7 @@ public class GameController : MonoBehaviour
 
     void HideGameOver()
     {
+        gameOverCon.HideGameOver();
         ani_btn_home.Play("btn_replay_out", 0, 0);
         ani_btn_replay.Play("btn_replay_out", 0, 0);
         ani_btn_rank_over.Play("btn_replay_out", 0, 0);
