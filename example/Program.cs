@@ -64,6 +64,9 @@ public static class Commands
             case "key":
                 Engine.PressKey(Enum.Parse<KeyCode>(rest, true));
                 break;
+            case "touch":
+                Engine.Touch();
+                break;
             case "type":
                 Find<CanvasNameCon>().inputName.text = rest;
                 break;

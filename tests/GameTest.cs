@@ -77,6 +77,23 @@ public abstract class GameTest : IDisposable
     protected static T Field<T>(object target, string name) =>
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
+    // What the game prints while these commands run.
+    protected static string Printed(params string[] lines)
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Do(lines);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     protected static string Effect => AudioManager.instance.effectSource.lastOneShot?.name;
 
     protected void StartRound()
@@ -93,7 +110,7 @@ public abstract class GameTest : IDisposable
     /// Waits until the front animal stands ready with a dish in the hit window that is its own (or
     /// not), within the distance range from it, and taps.
     /// </summary>
-    protected void Tap(bool match = true, float from = 0, float to = 0.07f)
+    protected void Tap(bool match = true, float from = 0, float to = 0.07f, string tap = "key Space")
     {
         for (int frame = 0; frame < 60 * 40; frame++)
         {
@@ -103,7 +120,7 @@ public abstract class GameTest : IDisposable
                 float distance = Math.Abs(food.transform.position.x - Queue[0].transform.position.x);
                 if (distance >= from && distance <= to)
                 {
-                    Engine.PressKey(KeyCode.Space);
+                    Do(tap);
                     Engine.Run(Engine.deltaTime);
                     return;
                 }

@@ -86,7 +86,7 @@ public class JobTests : GameTest
     {
         Launch();
         StartRound();
-        Tap();
+        Tap(tap: "touch");
 
         Assert.Equal("10", Text("Score"));
         Assert.Equal("grade_perfect", Engine.Objects.First(g => g.name == "Grade" && g.activeInHierarchy).GetComponent<UnityEngine.UI.Image>().sprite.name);
@@ -169,8 +169,9 @@ public class JobTests : GameTest
         Assert.Equal(("2", "Ann", "21", "H_4"), (Text("MyRank"), Text("MyName"), Text("MyScore"), gc.rankCon.me_avatar.sprite.name));
         Assert.Equal("Load success!", Text("TipText"));
 
-        Do("GameController.OnClickUpdateRank", "wait 0.5", "CanvasRankCon.OnClickPrivacyPolicy");
+        Do("GameController.OnClickUpdateRank", "wait 0.5");
         Assert.Equal(2, rows[0].transform.parent.children.Count);
+        Assert.Contains("[open url] http", Printed("CanvasRankCon.OnClickPrivacyPolicy"));
     }
 
     [Fact]
@@ -238,7 +239,7 @@ public class JobTests : GameTest
         Tap(match: false, to: 0.3f);
         Assert.Equal(("10", "50"), (Text("AdsToday"), Text("AdsTotal")));
 
-        Do("wait 8");
+        Assert.Contains("[ad] an ad played", Printed("wait 8"));
         Assert.Equal((9, 49, 0), (PlayerPrefs.GetInt("adsTodayNum", 0), PlayerPrefs.GetInt("adsTotal", 0), PlayerPrefs.GetInt("adsCount", -1)));
     }
 
@@ -267,7 +268,7 @@ public class JobTests : GameTest
         StartRound();
         Data.m_nScore.SetValue(1500);
         Tap(match: false, to: 0.3f);
-        Do("wait 8");
+        Assert.Contains("[review]", Printed("wait 8"));
         Assert.Equal(1, PlayerPrefs.GetInt("showEvaluteNum", 0));
         Assert.False(Data.IsShowEvalute());
     }

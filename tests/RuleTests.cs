@@ -31,7 +31,7 @@ public class RuleTests : GameTest
         for (int i = 0; i < 5; i++)
         {
             Assert.Equal("lv1", Text("Level"));
-            Tap(to: 0.29f);
+            Tap(to: 0.29f, tap: "key V");
         }
         Assert.Equal("lv2", Text("Level"));
         Assert.Equal((5.4f, 1.36f, 3.6f), Difficulty(), new Near());
