@@ -387,7 +387,7 @@ namespace UnityEngine
                 }
                 current = routine.Current;
                 yieldFrame = frame;
-                until = time + (current as WaitForSeconds)?.seconds ?? 0;
+                until = current is WaitForSeconds wait ? time + wait.seconds : 0;
                 return true;
             }
         }
