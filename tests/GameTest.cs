@@ -31,6 +31,8 @@ public abstract class GameTest : IDisposable
 
     protected static GlobleData Data => GlobleData.Instance();
 
+    protected List<RankItemCon> Rows => gc.rankCon.viewContent.children.Select(t => t.gameObject.GetComponent<RankItemCon>()).ToList();
+
     protected List<AnimalSpriteCon> Queue => Field<List<AnimalSpriteCon>>(gc.spriteCon, "targetSpriteList");
 
     // A restart of the game: saved data stays.

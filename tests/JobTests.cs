@@ -163,7 +163,7 @@ public class JobTests : GameTest
         PlayAndLose();
         Do("GameController.OnClickRank false", "wait 0.5");
 
-        var rows = gc.rankCon.viewContent.GetComponent<Transform>().children.Select(t => t.gameObject.GetComponent<RankItemCon>()).ToList();
+        var rows = Rows;
         Assert.Equal(new[] { "Bob", "Ann" }, rows.Select(r => r.nameText.text));
         Assert.Equal(new[] { "500", "21" }, rows.Select(r => r.scoreText.text));
         Assert.Equal(("2", "Ann", "21", "H_4"), (Text("MyRank"), Text("MyName"), Text("MyScore"), gc.rankCon.me_avatar.sprite.name));
@@ -225,8 +225,7 @@ public class JobTests : GameTest
         Assert.False(Shown("CanvasName"));
         Assert.True(Shown("Flag"));
         Do("GameController.OnClickRank true", "wait 0.5");
-        Assert.Equal("Anna", gc.rankCon.viewContent.children[0].gameObject.GetComponent<RankItemCon>().nameText.text);
-        Assert.Equal("H_5", gc.rankCon.viewContent.children[0].gameObject.GetComponent<RankItemCon>().avatarImage.sprite.name);
+        Assert.Equal(("Anna", "H_5"), (Rows[0].nameText.text, Rows[0].avatarImage.sprite.name));
     }
 
     [Fact]

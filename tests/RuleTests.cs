@@ -150,7 +150,7 @@ public class RuleTests : GameTest
         }
         Launch();
         Do("GameController.OnClickRank true", "wait 0.5");
-        var rows = gc.rankCon.viewContent.children.Select(t => t.gameObject.GetComponent<RankItemCon>()).ToList();
+        var rows = Rows;
         Assert.Equal(new[] { "rank_bg_1", "rank_bg_2", "rank_bg_3", "rank_bg_4", "rank_bg_4", "rank_bg_4" }, rows.Select(r => r.bgImage.sprite.name));
         Assert.Equal(new[] { 0f, -100f, -500f }, new[] { 0, 1, 5 }.Select(i => ((RectTransform)rows[i].transform).anchoredPosition.y));
         Assert.Equal(600, gc.rankCon.viewContent.sizeDelta.y);
@@ -158,10 +158,10 @@ public class RuleTests : GameTest
         Serve();
         Rival("q", "Q", 10);
         Do("GameController.OnClickUpdateRank", "wait 0.5");
-        Assert.Equal("Q", Assert.Single(gc.rankCon.viewContent.children).gameObject.GetComponent<RankItemCon>().nameText.text);
+        Assert.Equal("Q", Assert.Single(Rows).nameText.text);
         Rival("r", "R", 20);
         Do("GameController.OnClickUpdateRank", "wait 0.5");
-        Assert.Equal(new[] { "R", "Q" }, gc.rankCon.viewContent.children.Select(t => t.gameObject.GetComponent<RankItemCon>().nameText.text));
+        Assert.Equal(new[] { "R", "Q" }, Rows.Select(r => r.nameText.text));
     }
 
     [Fact]

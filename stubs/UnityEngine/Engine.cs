@@ -463,7 +463,8 @@ namespace UnityEngine
             Input.touches = Input.nextTouch ? new[] { new Touch { phase = TouchPhase.Began } } : new Touch[0];
             Input.nextTouch = false;
 
-            foreach (var behaviour in components.OfType<MonoBehaviour>().ToList())
+            var behaviours = components.OfType<MonoBehaviour>().ToList();
+            foreach (var behaviour in behaviours)
             {
                 if (!behaviour.started && behaviour.awoken && behaviour.isActiveAndEnabled)
                 {
@@ -471,7 +472,7 @@ namespace UnityEngine
                     Call(behaviour, "Start");
                 }
             }
-            foreach (var behaviour in components.OfType<MonoBehaviour>().ToList())
+            foreach (var behaviour in behaviours)
             {
                 if (behaviour.started && behaviour.isActiveAndEnabled)
                 {
