@@ -74,7 +74,16 @@ public static class Commands
                 Engine.Focus(true);
                 break;
             case "click":
-                Engine.Objects.First(g => g.activeInHierarchy && g.name == rest).GetComponent<Button>().onClick.Invoke();
+                // As the engine's Button: one that is not interactable does nothing.
+                var button = Engine.Objects.First(g => g.activeInHierarchy && g.name == rest).GetComponent<Button>();
+                if (button.interactable)
+                {
+                    button.onClick.Invoke();
+                }
+                else
+                {
+                    Console.WriteLine(rest + " is disabled");
+                }
                 break;
             case "screen":
                 Console.Write(Screen());
@@ -123,9 +132,9 @@ public static class Commands
             {
                 text.WriteLine($"{g.name}: [{sprite.name}]");
             }
-            else if (g.GetComponent<Button>() != null)
+            else if (g.GetComponent<Button>() is Button button)
             {
-                text.WriteLine($"{g.name} (button)");
+                text.WriteLine($"{g.name} (button{(button.interactable ? "" : ", disabled")})");
             }
             if (g.GetComponent<CanvasScaler>() is CanvasScaler scaler)
             {

@@ -100,12 +100,14 @@ public static class Scene
         gc.startCon = start;
         gc.textCooker = Label("CookerSays", st);
         gc.btn_play = Add<Button>("BtnPlay", st);
+        gc.btn_play.onClick.AddListener(gc.OnClickStartGame);
         gc.ani_btn_rank = Anim(Obj("BtnRank", st));
         var music = Obj("BtnMusic", st);
         gc.ani_btn_music = Anim(music);
         gc.imageMusic = music.AddComponent<Image>();
         gc.musicSprites = new[] { Art("music_on"), Art("music_off") };
         gc.btnRename = Add<Button>("BtnRename", st);
+        gc.btnRename.onClick.AddListener(gc.OnClickRename);
         gc.ani_btn_rename = Anim(gc.btnRename.gameObject);
         gc.obj_flag = Obj("Flag", st, false);
         Add<Image>("FlagImage", gc.obj_flag.transform).sprite = Art("flag");
@@ -223,6 +225,7 @@ public static class Scene
         name.inputName.onValueChanged.AddListener(name.InputOnValueChange);
         name.inputText = Label("NameText", nt);
         name.btnSave = Add<Button>("BtnSave", nt);
+        name.btnSave.onClick.AddListener(name.OnClickOk);
         name.avatarSelectObj = avatars.Select(a => Label("Avatar" + a, nt, "selected " + a).gameObject).ToArray();
         name.eidtNameFinish = new UnityEvent();
         name.eidtNameFinish.AddListener(over.EditNameFinish);

@@ -100,7 +100,7 @@ public abstract class GameTest : IDisposable
 
     protected void StartRound()
     {
-        Do("click PrivacyOK", "GameController.OnClickStartGame");
+        Do("click PrivacyOK", "click BtnPlay");
         if (Shown("CanvasGuide"))
         {
             Do("GameController.OnClickSureGuid");

@@ -46,7 +46,7 @@ public class JobTests : GameTest
     public void FirstPlayShowsGuideAndItsNoTipIsSaved()
     {
         Launch();
-        Do("click PrivacyOK", "GameController.OnClickStartGame");
+        Do("click PrivacyOK", "click BtnPlay");
         Assert.True(Shown("CanvasGuide"));
         Assert.True(gc.GetComponent<RapidBlurEffect>().enabled);
 
@@ -56,7 +56,7 @@ public class JobTests : GameTest
 
         Restart();
         Launch();
-        Do("click PrivacyOK", "GameController.OnClickStartGame");
+        Do("click PrivacyOK", "click BtnPlay");
         Assert.False(Shown("CanvasGuide"));
         Assert.True(Shown("CanvasGame"));
     }
@@ -67,7 +67,7 @@ public class JobTests : GameTest
         PlayerPrefs.SetInt("formerRank", 4);
         PlayerPrefs.SetString("formerName", "Bob");
         Launch();
-        Do("click PrivacyOK", "GameController.OnClickStartGame", "GameController.OnClickSureGuid", "wait 1.2");
+        Do("click PrivacyOK", "click BtnPlay", "GameController.OnClickSureGuid", "wait 1.2");
         Assert.False(Shown("CanvasStart"));
         Assert.True(Shown("CDTime"));
         Assert.Equal(("4", "Bob"), (Text("RivalRank"), Text("RivalName")));
@@ -132,7 +132,7 @@ public class JobTests : GameTest
         PlayAndLose();
         Assert.True(Shown("CanvasName"));
 
-        Do("CanvasNameCon.OnClickAvatar 3", "type Zoe", "CanvasNameCon.OnClickAgreePrivacy true", "CanvasNameCon.OnClickOk", "wait 0.1");
+        Do("CanvasNameCon.OnClickAvatar 3", "type Zoe", "CanvasNameCon.OnClickAgreePrivacy true", "click BtnSave", "wait 0.1");
 
         Assert.False(Shown("CanvasName"));
         Assert.Equal(("Zoe", 3), (PlayerPrefs.GetString("name", ""), PlayerPrefs.GetInt("avatar", 0)));
@@ -218,10 +218,10 @@ public class JobTests : GameTest
         PlayerPrefs.SetString("name", "Ann");
         Launch();
         PlayAndLose();
-        Do("GameController.OnClickHome", "wait 2.2", "GameController.OnClickRename");
+        Do("GameController.OnClickHome", "wait 2.2", "click BtnRename");
         Assert.True(Shown("CanvasName"));
 
-        Do("CanvasNameCon.OnClickAvatar 5", "type Anna", "CanvasNameCon.OnClickAgreePrivacy true", "CanvasNameCon.OnClickOk", "wait 0.1");
+        Do("CanvasNameCon.OnClickAvatar 5", "type Anna", "CanvasNameCon.OnClickAgreePrivacy true", "click BtnSave", "wait 0.1");
         Assert.False(Shown("CanvasName"));
         Assert.True(Shown("Flag"));
         Do("GameController.OnClickRank true", "wait 0.5");

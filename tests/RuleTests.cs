@@ -221,19 +221,22 @@ public class RuleTests : GameTest
         Launch();
         gc.canvasNameCon.ShowSelf();
         var save = gc.canvasNameCon.btnSave;
-        Do("type Bo");
-        Assert.False(save.interactable);
-        Do("CanvasNameCon.OnClickAgreePrivacy true");
-        Assert.True(save.interactable);
-        Do("type ", "CanvasNameCon.OnClickAvatar 6");
+        Assert.Contains("BtnSave is disabled", Printed("type Bo", "click BtnSave"));
+        Assert.Contains("BtnSave (button, disabled)", Commands.Screen());
+        Assert.True(Shown("CanvasName"));
+        Assert.Equal("", Data.userName);
+        Do("CanvasNameCon.OnClickAgreePrivacy true", "type ", "CanvasNameCon.OnClickAvatar 6");
         Assert.False(save.interactable);
 
+        // Its own check, behind the gated button.
         Do("CanvasNameCon.OnClickOk");
         Assert.True(Shown("CanvasName"));
         Assert.Equal("", Data.userName);
         Assert.Equal(new[] { "AvatarH_6" }, gc.canvasNameCon.avatarSelectObj.Where(o => o.activeSelf).Select(o => o.name));
 
-        Do("type Bo", "CanvasNameCon.OnClickOk");
+        Do("type Bo", "click BtnSave");
+        Assert.False(Shown("CanvasName"));
+        Assert.Equal("Bo", Data.userName);
         Assert.Equal(6, PlayerPrefs.GetInt("avatar", 0));
     }
 }
