@@ -73,14 +73,14 @@ public class ActionBezier : MonoBehaviour
 
 		if(this.curTime >= this.moveTime)
 		{
-			// The position is not snapped to the end point here; the object keeps the last sampled
-			// point, which is short of p2 or p3. With no callback isMove stays true and this
-			// branch runs every frame.
-			if(this.finishAc != null)
+			// Ends on p2 or p3, then runs the callback once; the callback may start the next move.
+			this.transform.position = this.type == MoveType.two ? this.controlVec_2 : this.controlVec_3;
+			this.isMove = false;
+			Action ac = this.finishAc;
+			this.finishAc = null;
+			if(ac != null)
 			{
-				this.finishAc();
-				this.finishAc = null;
-				this.isMove = false;
+				ac();
 			}
 		}
 		else

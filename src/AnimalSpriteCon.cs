@@ -59,12 +59,14 @@ public class AnimalSpriteCon : MonoBehaviour
 				this.gameObject.transform.position = this.targetPos;
 				this.isMove = false;
 				InIdle();
-				if(this.action_move != null)
-				{
-					this.action_move();
-				}
-				// Cleared after the call, so the callback runs at most once for each arrival.
+				// Cleared before the call, so the callback runs once for each arrival and a move that
+				// it starts keeps its own callback.
+				Action ac = this.action_move;
 				this.action_move = null;
+				if(ac != null)
+				{
+					ac();
+				}
 			}
 			else
 			{

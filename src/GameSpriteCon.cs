@@ -193,11 +193,15 @@ public class GameSpriteCon : MonoBehaviour {
         MoveSpriteCon tc;
         if(moveSpritePool.Count>0){
             // Takes from the front and returns to the back, so pooled objects are reused in
-            // rotation. An empty pool grows by instantiating a new one.
+            // rotation. An empty pool grows by instantiating a new one, scaled as the pool was.
             tc = moveSpritePool[0];
             moveSpritePool.RemoveAt(0);
         }else{
             var obj = Instantiate(prefabSprite,transform) as GameObject;
+            if(GlobleData.Instance().isMatchWith)
+            {
+                obj.transform.localScale =Vector3.one * GlobleData.Instance().matchScle;
+            }
             tc = obj.GetComponent<MoveSpriteCon>();
         }
         return tc;
@@ -222,6 +226,10 @@ public class GameSpriteCon : MonoBehaviour {
         else
         {
             GameObject obj = Instantiate(prefabPlateSprite, transform) as GameObject;
+            if (GlobleData.Instance().isMatchWith)
+            {
+                obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
+            }
             tc = obj.GetComponent<ActionBezier>();
         }
         return tc;
@@ -331,6 +339,10 @@ public class GameSpriteCon : MonoBehaviour {
             targetSpritePool.RemoveAt(0);
         }else{
             var obj = Instantiate(prefabAniSprite,transform) as GameObject;
+            if (GlobleData.Instance().isMatchWith)
+            {
+                obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
+            }
             tc = obj.GetComponent<AnimalSpriteCon>();
         }
         return tc;
@@ -356,9 +368,14 @@ public class GameSpriteCon : MonoBehaviour {
 
         // With five animals already queued, the newcomer waits in list_newAnimal. If the queue is
         // still full when it arrives, the round is lost; otherwise it joins the end of the queue.
+        // A round that has already ended leaves it waiting until ResetData.
         if(targetSpriteList.Count>=5){
             list_newAnimal.Add(tc);
             tc.StartNewAnimalMove(animalPos[1], () =>{
+                if (!m_bIsGame)
+                {
+                    return;
+                }
                 if (targetSpriteList.Count >= 5)
                 {
                     GameOver();

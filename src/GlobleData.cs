@@ -84,7 +84,7 @@ public class GlobleData
         if (singleInstance == null)
         {
             // InitData creates a DontDestroyOnLoad object that hosts ServerData and IAPCustom.
-            // Calling Destory and then Instance again creates a second such object.
+            // Destory destroys it, so Instance after Destory creates a new one in its place.
             singleInstance = new GlobleData();
             singleInstance.InitData();
         }
@@ -92,6 +92,7 @@ public class GlobleData
     }
     public void Destory()
     {
+        GameObject.Destroy(serverData.gameObject);
         singleInstance = null;
     }
 
@@ -246,9 +247,9 @@ public class GlobleData
 
     public void UpdateAdsNum()
     {
-        // Only the day of the month is stored, so a day is treated as new whenever that number
-        // changes. Launching on the same date a month later looks like the same day.
-        int sum = DateTime.Now.Day;
+        // The year and the day of the year are stored, so a day is treated as new whenever the
+        // date changes.
+        int sum = DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear;
 
         if (adsTotal > 0)
         {

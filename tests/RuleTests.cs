@@ -53,6 +53,31 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void MovesEndOnTheirTargetAndCallbacksMayStartTheNextMove()
+    {
+        Launch();
+        gc.spriteCon.gameObject.SetActive(true);
+        Do("wait 0.1");
+        // A pooled plate and animal, each moved twice: the first move's callback starts the second.
+        var plate = Field<List<ActionBezier>>(gc.spriteCon, "pool_plateSprite")[0];
+        Vector3 start = new Vector3(-3, -1, 0), end = new Vector3(3, -1, 0);
+        var reached = new List<Vector3>();
+        plate.StartBezier2Move(1.01f, start, start, end, () =>
+        {
+            reached.Add(plate.transform.position);
+            plate.StartBezier3Move(1, end, end, end, start, () => reached.Add(plate.transform.position));
+        });
+        Vector3? arrived = null;
+        var animal = Field<List<AnimalSpriteCon>>(gc.spriteCon, "targetSpritePool")[0];
+        animal.isActive = true;
+        animal.transform.position = new Vector2(-1, 1);
+        animal.StartNewAnimalMove(new Vector2(0, 1), () => animal.StartNewAnimalMove(new Vector2(1, 1), () => arrived = animal.transform.position));
+        Do("wait 3");
+        Assert.Equal(new[] { end, start }, reached);
+        Assert.Equal(new Vector3(1, 1, 0), arrived);
+    }
+
+    [Fact]
     public void QueueWarnsAtFourAndTheSixthAnimalLoses()
     {
         Launch();
