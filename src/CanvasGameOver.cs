@@ -166,7 +166,7 @@ public class CanvasGameOver : MonoBehaviour {
 		} else {
             // Truncates toward zero, so the shown value never passes the final score until the
             // last tick writes it exactly.
-            int showScore = (int)((float)tScore * targetScorePre);
+            int showScore = (int)(tScore * targetScorePre);
             scoreText.text = showScore.ToString ();
 			AudioManager.instance.PlayEffect ("6");
 		}

@@ -138,11 +138,11 @@ public class CanvasRankCon : MonoBehaviour
                 JSONNode recvParams = JSON.Parse(_data);
                 // Rank and score arrive as strings, and int.Parse throws on anything non-numeric,
                 // which aborts the rest of this callback.
-                int _num = int.Parse((string)recvParams["rank"]);
-                me_Number.text = (string)recvParams["rank"];
-                me_score.text = (string)recvParams["user"]["score1"];
+                int _num = int.Parse(recvParams["rank"]);
+                me_Number.text = recvParams["rank"];
+                me_score.text = recvParams["user"]["score1"];
 
-                int selfScore = int.Parse((string)recvParams["user"]["score1"]);
+                int selfScore = int.Parse(recvParams["user"]["score1"]);
                 // The server score overrides the local best whenever they differ, even if the
                 // server value is lower.
                 if(selfScore != GlobleData.Instance().historyScore)
@@ -152,7 +152,7 @@ public class CanvasRankCon : MonoBehaviour
 
                 RoleRankInfo info = new RoleRankInfo();
 
-                string checkPre = (string)recvParams["preUser"];
+                string checkPre = recvParams["preUser"];
                 // A missing preUser yields rank 0, which marks that nobody is above the player.
                 // Otherwise the entry above is always rank _num - 1, e.g. rank 7 gives 6.
                 if(checkPre.Contains("null"))
@@ -162,9 +162,9 @@ public class CanvasRankCon : MonoBehaviour
                 else
                 {
                     info.rank = _num - 1;
-                    info.score = (string)recvParams["preUser"]["score1"];
-                    info.name = (string)recvParams["preUser"]["name"];
-                    info.avatar = (string)recvParams["preUser"]["icon"];
+                    info.score = recvParams["preUser"]["score1"];
+                    info.name = recvParams["preUser"]["name"];
+                    info.avatar = recvParams["preUser"]["icon"];
                 }
 
                 GlobleData.Instance().UpdateFormerInfo(info);
@@ -207,15 +207,15 @@ public class CanvasRankCon : MonoBehaviour
             int _bgindex = Mathf.Clamp(i, 0, 3);
             _item.UpdateBGImage(itemBGSprite[_bgindex], _number);
             _item.UpdateNumber(_number.ToString());
-            _item.UpdateName((string)_rankData[i]["name"]);
-            _item.UpdateScore((string)_rankData[i]["score1"]);
-            string _avatar = (string)_rankData[i]["icon"];
+            _item.UpdateName(_rankData[i]["name"]);
+            _item.UpdateScore(_rankData[i]["score1"]);
+            string _avatar = _rankData[i]["icon"];
             string avatarName = string.Format("H_{0}", _avatar);
             Sprite _avatarSprite = avatarAtlas.GetSprite(avatarName);
             Color _platColor = platformSpriteColor[_bgindex];
             _item.UpdateAvatar(_avatarSprite, _platColor);
             _item.UpdatePosition(-i * rankItemHeight);
-            string _uidStr = (string)_rankData[i]["uid"];
+            string _uidStr = _rankData[i]["uid"];
             // Fills one row per frame to spread instantiation cost, so a 100-entry list takes
             // about 100 frames to appear.
             yield return new WaitForEndOfFrame();

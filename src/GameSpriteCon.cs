@@ -111,7 +111,7 @@ public class GameSpriteCon : MonoBehaviour {
         moveSpritePool = new List<MoveSpriteCon>();
         moveSpriteList = new List<MoveSpriteCon>();
         for(int i=0; i<20; i++){
-            var obj = Instantiate(prefabSprite,transform) as GameObject;
+            var obj = Instantiate(prefabSprite,transform);
 			obj.transform.position = hidePosition;
             // On screens taller than the reference ratio every pooled object is shrunk by
             // matchScle so the layout still fits.
@@ -126,7 +126,7 @@ public class GameSpriteCon : MonoBehaviour {
         targetSpriteList = new List<AnimalSpriteCon>();
         for (int i = 0; i < 10; i++)
         {
-			var obj = Instantiate(prefabAniSprite, transform) as GameObject;
+			var obj = Instantiate(prefabAniSprite, transform);
 			obj.transform.position = hidePosition;
 			if (GlobleData.Instance().isMatchWith)
 			{
@@ -139,7 +139,7 @@ public class GameSpriteCon : MonoBehaviour {
         pool_plateSprite = new List<ActionBezier>();
         for (int i = 0; i < 10; i++)
         {
-            var obj = Instantiate(prefabPlateSprite, transform) as GameObject;
+            var obj = Instantiate(prefabPlateSprite, transform);
             obj.transform.position = hidePosition;
             if (GlobleData.Instance().isMatchWith)
             {
@@ -197,7 +197,7 @@ public class GameSpriteCon : MonoBehaviour {
             tc = moveSpritePool[0];
             moveSpritePool.RemoveAt(0);
         }else{
-            var obj = Instantiate(prefabSprite,transform) as GameObject;
+            var obj = Instantiate(prefabSprite,transform);
             if(GlobleData.Instance().isMatchWith)
             {
                 obj.transform.localScale =Vector3.one * GlobleData.Instance().matchScle;
@@ -225,7 +225,7 @@ public class GameSpriteCon : MonoBehaviour {
         }
         else
         {
-            GameObject obj = Instantiate(prefabPlateSprite, transform) as GameObject;
+            GameObject obj = Instantiate(prefabPlateSprite, transform);
             if (GlobleData.Instance().isMatchWith)
             {
                 obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
@@ -338,7 +338,7 @@ public class GameSpriteCon : MonoBehaviour {
             tc = targetSpritePool[0];
             targetSpritePool.RemoveAt(0);
         }else{
-            var obj = Instantiate(prefabAniSprite,transform) as GameObject;
+            var obj = Instantiate(prefabAniSprite,transform);
             if (GlobleData.Instance().isMatchWith)
             {
                 obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
