@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -179,7 +178,6 @@ public class CanvasGameOver : MonoBehaviour {
         objTip.SetActive (false);
     }
 
-    private static Action<bool,string > ai;
     private void ShowEvalute() {
         if (GlobleData.Instance().IsShowEvalute()) {
             UnityEngine.iOS.Device.RequestStoreReview();

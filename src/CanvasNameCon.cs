@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
-using System;
 
 public class CanvasNameCon : MonoBehaviour
 {
@@ -65,8 +64,6 @@ public class CanvasNameCon : MonoBehaviour
 			Debug.Log("名字不能为空～");
 		}
 	}
-
-	private static Action<bool> al;
 
 	public void ShowSelf(bool _isVedio = false)
 	{

@@ -215,7 +215,6 @@ public class CanvasRankCon : MonoBehaviour
             Color _platColor = platformSpriteColor[_bgindex];
             _item.UpdateAvatar(_avatarSprite, _platColor);
             _item.UpdatePosition(-i * rankItemHeight);
-            string _uidStr = _rankData[i]["uid"];
             // Fills one row per frame to spread instantiation cost, so a 100-entry list takes
             // about 100 frames to appear.
             yield return new WaitForEndOfFrame();

@@ -266,8 +266,7 @@ public class GameSpriteCon : MonoBehaviour {
         }
         else
         {
-            int nSum = foodNum + 1;
-            type = UnityEngine.Random.Range(1, nSum);
+            type = UnityEngine.Random.Range(1, foodNum + 1);
         }
         
         MoveSpriteCon tc =  GetMoveSpriteFromPool();
