@@ -91,7 +91,7 @@ public class ActionBezier : MonoBehaviour
 			Vector3 reV;
 			if(this.type == MoveType.two)
 			{
-				reV = CalculateCubicBezier2Point(moveRate,  
+				reV = CalculateQuadraticBezierPoint(moveRate,  
 
 				                                          controlVec_0,
 				                                          controlVec_1,
@@ -117,7 +117,7 @@ public class ActionBezier : MonoBehaviour
 	/// Quadratic Bezier: (1-t)^2 p0 + 2(1-t)t p1 + t^2 p2. At t=0.5 the weights are 0.25, 0.5,
 	/// 0.25.
 	/// </summary>
-	private Vector3 CalculateCubicBezier2Point (float t, 
+	private Vector3 CalculateQuadraticBezierPoint (float t, 
 	                                           Vector3 p0, Vector3 p1, Vector3 p2) 
 	{
 		float u = 1-t;

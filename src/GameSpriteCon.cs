@@ -190,11 +190,11 @@ public class GameSpriteCon : MonoBehaviour {
     //--------------------------------------------------------------------//
     //移动食物池子方法--start
     MoveSpriteCon GetMoveSpriteFromPool(){
-        MoveSpriteCon tc;
+        MoveSpriteCon food;
         if(moveSpritePool.Count>0){
             // Takes from the front and returns to the back, so pooled objects are reused in
             // rotation. An empty pool grows by instantiating a new one, scaled as the pool was.
-            tc = moveSpritePool[0];
+            food = moveSpritePool[0];
             moveSpritePool.RemoveAt(0);
         }else{
             var obj = Instantiate(prefabSprite,transform);
@@ -202,9 +202,9 @@ public class GameSpriteCon : MonoBehaviour {
             {
                 obj.transform.localScale =Vector3.one * GlobleData.Instance().matchScle;
             }
-            tc = obj.GetComponent<MoveSpriteCon>();
+            food = obj.GetComponent<MoveSpriteCon>();
         }
-        return tc;
+        return food;
     }
 
     void SetMoveSpriteToPool(MoveSpriteCon _sprite){
@@ -217,10 +217,10 @@ public class GameSpriteCon : MonoBehaviour {
     //移除一个
     ActionBezier GetPlateSpriteFromPool()
     {
-        ActionBezier tc;
+        ActionBezier plate;
         if (pool_plateSprite.Count > 0)
         {
-            tc = pool_plateSprite[0];
+            plate = pool_plateSprite[0];
             pool_plateSprite.RemoveAt(0);
         }
         else
@@ -230,9 +230,9 @@ public class GameSpriteCon : MonoBehaviour {
             {
                 obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
             }
-            tc = obj.GetComponent<ActionBezier>();
+            plate = obj.GetComponent<ActionBezier>();
         }
-        return tc;
+        return plate;
     }
 
     void SetPlateSpriteToPool(ActionBezier _sprite)
@@ -269,26 +269,26 @@ public class GameSpriteCon : MonoBehaviour {
             type = UnityEngine.Random.Range(1, foodNum + 1);
         }
         
-        MoveSpriteCon tc =  GetMoveSpriteFromPool();
-        tc.UpdateType(type);
-        tc.transform.position = vec_moveStart;
+        MoveSpriteCon food =  GetMoveSpriteFromPool();
+        food.UpdateType(type);
+        food.transform.position = vec_moveStart;
         // The callback runs when the food leaves the conveyor untouched and returns it to the
         // pool.
-        tc.StartMove(foofMoveTime,vec_moveStart, vec_moveMid, vec_moveEnd, () =>
+        food.StartMove(foofMoveTime,vec_moveStart, vec_moveMid, vec_moveEnd, () =>
         {
-            SetMoveSpriteToPool(tc);
-            moveSpriteList.Remove(tc);
+            SetMoveSpriteToPool(food);
+            moveSpriteList.Remove(food);
         });
-        moveSpriteList.Add(tc);
+        moveSpriteList.Add(food);
 
 
         // The plate follows the same curve for the same time as the food, but it is pooled
         // separately and is not tracked in any list.
-        ActionBezier tc2 = GetPlateSpriteFromPool();
-        tc2.transform.position = vec_moveStart;
-        tc2.StartBezier2Move(foofMoveTime, vec_moveStart, vec_moveMid, vec_moveEnd, () =>
+        ActionBezier plate = GetPlateSpriteFromPool();
+        plate.transform.position = vec_moveStart;
+        plate.StartBezier2Move(foofMoveTime, vec_moveStart, vec_moveMid, vec_moveEnd, () =>
         {
-            SetPlateSpriteToPool(tc2);
+            SetPlateSpriteToPool(plate);
         });
     }
 
@@ -332,9 +332,9 @@ public class GameSpriteCon : MonoBehaviour {
     //--------------------------------------------------------------------//
     //目标动物池子方法--start
     AnimalSpriteCon GetTargetSpriteFromPool(){
-        AnimalSpriteCon tc;
+        AnimalSpriteCon animal;
         if(targetSpritePool.Count>0){
-            tc = targetSpritePool[0];
+            animal = targetSpritePool[0];
             targetSpritePool.RemoveAt(0);
         }else{
             var obj = Instantiate(prefabAniSprite,transform);
@@ -342,9 +342,9 @@ public class GameSpriteCon : MonoBehaviour {
             {
                 obj.transform.localScale = Vector3.one * GlobleData.Instance().matchScle;
             }
-            tc = obj.GetComponent<AnimalSpriteCon>();
+            animal = obj.GetComponent<AnimalSpriteCon>();
         }
-        return tc;
+        return animal;
     }
 
     void SetTargetSpriteToPool(AnimalSpriteCon _sprite){
@@ -357,20 +357,20 @@ public class GameSpriteCon : MonoBehaviour {
 
     //创建目标动物
     void CreatTargetSprite(){
-        AnimalSpriteCon tc = GetTargetSpriteFromPool();
+        AnimalSpriteCon animal = GetTargetSpriteFromPool();
         // The upper bound is exclusive, so animal types run from 1 to 5.
         int type = UnityEngine.Random.Range(1, 6);
-        tc.UpdateType(type);
-        tc.transform.position = animalPos[0];
-        tc.isActive = true;
-        tc.UpdateOrderInLayer(4);
+        animal.UpdateType(type);
+        animal.transform.position = animalPos[0];
+        animal.isActive = true;
+        animal.UpdateOrderInLayer(4);
 
         // With five animals already queued, the newcomer waits in list_newAnimal. If the queue is
         // still full when it arrives, the round is lost; otherwise it joins the end of the queue.
         // A round that has already ended leaves it waiting until ResetData.
         if(targetSpriteList.Count>=5){
-            list_newAnimal.Add(tc);
-            tc.StartNewAnimalMove(animalPos[1], () =>{
+            list_newAnimal.Add(animal);
+            animal.StartNewAnimalMove(animalPos[1], () =>{
                 if (!m_bIsGame)
                 {
                     return;
@@ -378,19 +378,19 @@ public class GameSpriteCon : MonoBehaviour {
                 if (targetSpriteList.Count >= 5)
                 {
                     GameOver();
-                    tc.InLose();
+                    animal.InLose();
                     ani_tip.SetBool("warn", false);
                     ani_tip.Play("tip_1", 0, 0f);
                 }
                 else
                 {
-                    list_newAnimal.Remove(tc);
-                    targetSpriteList.Add(tc);
+                    list_newAnimal.Remove(animal);
+                    targetSpriteList.Add(animal);
                     UpdateTargetSpritePos();
                 }
             });
         }else{
-            targetSpriteList.Add(tc);
+            targetSpriteList.Add(animal);
             UpdateTargetSpritePos();
         }
     }
