@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game, as ../shared/PLAN.md lists them.</summary>
+/// <summary>One test for each thing the game does.</summary>
 public class JobTests : GameTest
 {
     [Fact]
